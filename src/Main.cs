@@ -54,9 +54,7 @@ namespace GedAsHtml
 		{
 			this.Show();
 			this.BringToFront();
-			string content = null;
-			content = getFileContent(file);
-			Browse(content);
+			Browse(getFileContent(file));
 		}
 
 		/*===========================================
@@ -163,8 +161,7 @@ namespace GedAsHtml
 									  "<font color=\"#003300\">"}; // level 6
 		private string GedcomToHTML(string s)
 		{
-			string txt = s;
-			string[] lines = txt.Split(new char[] {'\n'});
+			string[] lines = s.Split(new char[] {'\n'});
 			string res ="";
 			for (int i=0;i<lines.Length;i++) {
 				int level = -1;
