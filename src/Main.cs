@@ -177,7 +177,7 @@ namespace GedAsHtml
 					string s1="<b>";
 					string s2="</b> ";
 
-					if (level<7) {
+					if (level<font.Length) {
 						s1+=font[level];
 						s2 = "</font>"+s2;
 					}
