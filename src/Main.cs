@@ -188,7 +188,6 @@ namespace GedAsHtml
 					}
 					int sp = rest.IndexOf(' ');
 					if (sp<0) sp = rest.Length;
-					if (sp<0) sp=0;
 					string tag = rest.Substring(0,sp);
 					if (sp+1<rest.Length) {
 						rest = rest.Substring(sp+1);
