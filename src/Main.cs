@@ -28,8 +28,8 @@ namespace GedAsHtml
 			InitializeComponent();
 
 			wb = new System.Windows.Forms.WebBrowser();
-			ViewWWW_SizeChanged(null,null);
-			this.Resize += new System.EventHandler(ViewWWW_SizeChanged);
+			Main_Resize(null,null);
+			this.Resize += new System.EventHandler(Main_Resize);
 			this.Click += new System.EventHandler(Main_Click);
 			this.Controls.Add(wb);
 
@@ -60,7 +60,7 @@ namespace GedAsHtml
 		/*===========================================
 			Adjust web control to new size
 		 ===========================================*/
-		private void ViewWWW_SizeChanged(object sender, System.EventArgs e)
+		private void Main_Resize(object sender, System.EventArgs e)
 		{
 			wb.Top=0;
 			wb.Left=0;
@@ -233,8 +233,8 @@ namespace GedAsHtml
 
 		void menuItem2_Click(object sender, System.EventArgs e)
 		{
-			SetupPaths fo = new SetupPaths();
-			fo.Show();
+			SetupPaths dialog = new SetupPaths();
+			dialog.Show();
 		}
 
 		/// <summary>
